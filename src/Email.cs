@@ -45,7 +45,7 @@ namespace Alpha.ProcesoGO
                 // explicit account is used.
                 var smtp = new SmtpClient
                 {
-                    Host = "smtp.gmail.com",
+                    Host = Alpha.ProcesoGO.MetodosExtension.ObtenerConfiguracion("SMTP_Host"),
                     Port = 587,
                     EnableSsl = true, 
                     DeliveryMethod = SmtpDeliveryMethod.Network,

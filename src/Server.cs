@@ -69,8 +69,9 @@ namespace Alpha.ProcesoGO
         /// Ejecuta la consulta
         /// </summary>
         /// <param name="comando">recibe consulta sql</param>
+        /// <param name="parametros">valores de los parametros de la consulta</param>
         /// <returns>devuelve bool</returns>
-        public bool ejecutarScript(string comando)
+        public bool ejecutarScript(string comando, params SqlParameter[] parametros)
         {
             try
             {
@@ -85,6 +86,7 @@ namespace Alpha.ProcesoGO
                         // default 30 seconds.
                         sqlCom.CommandTimeout = 0;
                         sqlCom.CommandText = comando;
+                        sqlCom.Parameters.AddRange(parametros);
                         sqlCom.ExecuteNonQuery();
                         return true;
 

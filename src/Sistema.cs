@@ -107,9 +107,9 @@ namespace Alpha.ProcesoGO
                 string[] array = Extensions.Split(new char[] { ',' });
                 foreach (string extension in array)
                 {
-                    // Empty entries from a trailing or doubled comma are dropped; entries of
-                    // spaces only pass this check and become empty strings after Trim.
-                    if (!string.IsNullOrEmpty(extension))
+                    // Empty entries from a trailing or doubled comma, and entries of spaces
+                    // only, are dropped.
+                    if (!string.IsNullOrWhiteSpace(extension))
                     {
                         string ext = extension.Trim().ToUpper();
                         Lib.Log.Add(ext);
