@@ -25,7 +25,7 @@ done
 pantalla=(); [ -n "${DISPLAY:-}" ] || pantalla=(xvfb-run -a)
 if [ "${1:-}" = test ]; then
   "${pantalla[@]}" mono "${NUGET_PACKAGES:-$HOME/.nuget/packages}/xunit.runner.console/2.9.3/tools/net48/xunit.console.exe" \
-    tests/bin/Debug/net48/Tests.dll "${@:2}"
+    tests/bin/Debug/net48/Tests.dll
 else
   "${pantalla[@]}" mono src/bin/Debug/net48/Alpha.ProcesoGO.exe
 fi
