@@ -8,10 +8,11 @@ proyecto=src/Alpha.ProcesoGO.csproj
 [ "${1:-}" = test ] && proyecto=tests/Tests.csproj
 dotnet build "$proyecto" -nologo -v q
 
-# Certificado del stand-in de SMTP, de confianza para Mono
+# Certificado del stand-in de SMTP, de confianza para Mono. Mono guarda un certificado por sujeto:
+# cada certificado nuevo lleva un sujeto propio para no chocar con el de otra copia del proyecto.
 if [ ! -f stubs/cert/cert.pem ]; then
   mkdir -p stubs/cert
-  openssl req -x509 -newkey rsa:2048 -nodes -days 3650 -subj /CN=localhost \
+  openssl req -x509 -newkey rsa:2048 -nodes -days 3650 -subj "/CN=localhost/O=stubs $(date +%s%N)" \
     -addext 'subjectAltName=DNS:localhost,IP:127.0.0.1' -keyout stubs/cert/key.pem -out stubs/cert/cert.pem 2>/dev/null
 fi
 cert-sync --quiet --user stubs/cert/cert.pem
