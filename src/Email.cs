@@ -42,8 +42,9 @@ namespace Alpha.ProcesoGO
                 var from = new MailAddress("envios.smtp@sender.example", "ERROR EN Alpha.ProcesoGO - (BackupsServers) EN EL CLIENTE: " + Nombre_Cliente);
 
                 // Port 587 with EnableSsl uses STARTTLS; default credentials are turned off so the
-                // explicit account is used.
-                var smtp = new SmtpClient
+                // explicit account is used. The client is disposed after the send, which closes its
+                // connection.
+                using (var smtp = new SmtpClient
                 {
                     Host = Alpha.ProcesoGO.MetodosExtension.ObtenerConfiguracion("SMTP_Host"),
                     Port = 587,
@@ -51,8 +52,7 @@ namespace Alpha.ProcesoGO
                     DeliveryMethod = SmtpDeliveryMethod.Network,
                     UseDefaultCredentials = false,
                     Credentials = new System.Net.NetworkCredential(from.Address, "<SMTP_PASSWORD>")
-                };
-
+                })
                 using (var message = new MailMessage(from, to)
                 {
                     Subject = "Alpha.ProcesoGO",

@@ -120,8 +120,8 @@ namespace Alpha.ProcesoGO
             else
             {
                 Lib.Log.Add("No se pueden determinar las extensiones de archivo a procesar. Por favor, indique las mismas separadas por una coma en la propiedad -Extensiones- del archivo de configuracion (RET, SIMUP).");
-                // Ends the whole process with exit code 0, so the caller never receives a list.
-                System.Environment.Exit(0);
+                // Ends the whole process with exit code 1, so the caller never receives a list.
+                System.Environment.Exit(1);
             }
             return Extensions_list;
         }
