@@ -22,10 +22,10 @@ namespace Alpha.ProcesoGO
 
             // Starts empty so a null exception adds nothing to the body; otherwise the full
             // exception text is appended after the message.
-            string x = "";
+            string detalleExcepcion = "";
             if (ex != null)
             {
-                x = ex.ToString();
+                detalleExcepcion = ex.ToString();
             }
 
             // Read before the try, so a missing Nombre_Cliente key throws out of this method
@@ -61,7 +61,7 @@ namespace Alpha.ProcesoGO
                 {
                     // The body is HTML, so line breaks inside the exception text are not rendered
                     // as breaks.
-                    message.Body += mensaje + x;
+                    message.Body += mensaje + detalleExcepcion;
                     smtp.Send(message);
                 }
             }
@@ -69,7 +69,7 @@ namespace Alpha.ProcesoGO
             {
                 // The send exception itself is not logged, only the fact that the notice could not
                 // be sent.
-                Log.Add(string.Format("No se pudo enviar un email para notificar."));
+                Log.Add("No se pudo enviar un email para notificar.");
             }
         }
     }
