@@ -114,8 +114,7 @@ namespace Alpha.ProcesoGO
         {
             // Throws if the key is absent from appSettings, because the indexer returns null;
             // present values come back trimmed.
-            string value = System.Configuration.ConfigurationManager.AppSettings[Clave].ToString().Trim();
-            return value;
+            return System.Configuration.ConfigurationManager.AppSettings[Clave].Trim();
         }
         /// <summary>
         /// Guarda la configuracion que le indiquemos (la clave y el valor)
